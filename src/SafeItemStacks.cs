@@ -61,7 +61,7 @@ namespace SolreTec.SafeItemStacks
         /// <summary>
         /// Also removes the manual postfix, since it was added under the same Harmony id.
         /// </summary>
-        void OnDestroy() { if (harmony != null) harmony.UnpatchSelf(); }
+        void OnDestroy() { if (harmony != null) harmony.UnpatchAll(harmony.Id); }
 
         [HarmonyPatch(typeof(ObjectDB), "Awake")]
         static class DBAwake

@@ -12,7 +12,7 @@ namespace SolreTec.SafeItemStacks
     public sealed class Plugin : BaseUnityPlugin
     {
         public const string Guid = "SolreTec.SafeItemStacks";
-        static ConfigEntry<int> size;
+        static ConfigEntry<int> eggSize;
         static ConfigEntry<int> sealSize;
         static ConfigEntry<int> meadSize;
         static ConfigEntry<int> utilitySize;
@@ -20,7 +20,7 @@ namespace SolreTec.SafeItemStacks
 
         void Awake()
         {
-            size = Config.Bind("Stacking", "StackSize", 50, new ConfigDescription("Maximum dragon eggs per stack. Applies only to dragon eggs.", new AcceptableValueRange<int>(2, 1000)));
+            eggSize = Config.Bind("Stacking", "StackSize", 50, new ConfigDescription("Maximum dragon eggs per stack. Applies only to dragon eggs.", new AcceptableValueRange<int>(2, 1000)));
             sealSize = Config.Bind("Stacking", "SealBreakerStackSize", 50, new ConfigDescription("Stack limit for completed seal breakers only. Does not reduce a higher existing limit. Restart after changing.", new AcceptableValueRange<int>(2, 1000)));
             meadSize = Config.Bind("Stacking", "MeadBaseStackSize", 50, new ConfigDescription("Stack limit for mead bases. Fermenters still consume one base per batch. Does not reduce a higher existing limit. Restart after changing.", new AcceptableValueRange<int>(2, 1000)));
             utilitySize = Config.Bind("Stacking", "UtilityStackSize", 50, new ConfigDescription("Stack limit for swamp keys and saddles only. Equipment and all Dyrnwyn items are excluded. Does not reduce higher existing limits. Restart after changing.", new AcceptableValueRange<int>(2, 1000)));
@@ -30,7 +30,7 @@ namespace SolreTec.SafeItemStacks
             // Runs only when the other stacking add-on is loaded, so our limits are reapplied each
             // time it rewrites stack sizes.
             if (method != null) harmony.Patch(method, postfix: new HarmonyMethod(typeof(Plugin), nameof(AfterItemStacks)));
-            Logger.LogInfo("Stack limits: dragon eggs " + size.Value + ", seal breakers " + sealSize.Value + ", mead bases " + meadSize.Value + ", selected utility items " + utilitySize.Value + ". Weight, teleport rules and fermenter consumption unchanged.");
+            Logger.LogInfo("Stack limits: dragon eggs " + eggSize.Value + ", seal breakers " + sealSize.Value + ", mead bases " + meadSize.Value + ", selected utility items " + utilitySize.Value + ". Weight, teleport rules and fermenter consumption unchanged.");
         }
 
         static void Apply(ItemDrop item)
@@ -43,7 +43,7 @@ namespace SolreTec.SafeItemStacks
             // Falls back to the object name when no drop prefab is set; that name may end in
             // "(Clone)".
             var prefab = item.m_itemData.m_dropPrefab ? item.m_itemData.m_dropPrefab.name : item.gameObject.name;
-            s.m_maxStackSize = StackPolicy.Limit(prefab, s.m_name, s.m_maxStackSize, size.Value, sealSize.Value, meadSize.Value, utilitySize.Value);
+            s.m_maxStackSize = StackPolicy.Limit(prefab, s.m_name, s.m_maxStackSize, eggSize.Value, sealSize.Value, meadSize.Value, utilitySize.Value);
         }
 
         static void ApplyDB(ObjectDB db)

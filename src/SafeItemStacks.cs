@@ -25,8 +25,8 @@ namespace SolreTec.SafeItemStacks
             meadSize = Config.Bind("Stacking", "MeadBaseStackSize", 50, new ConfigDescription("Stack limit for mead bases. Fermenters still consume one base per batch. Does not reduce a higher existing limit. Restart after changing.", new AcceptableValueRange<int>(2, 1000)));
             utilitySize = Config.Bind("Stacking", "UtilityStackSize", 50, new ConfigDescription("Stack limit for swamp keys and saddles only. Equipment and all Dyrnwyn items are excluded. Does not reduce higher existing limits. Restart after changing.", new AcceptableValueRange<int>(2, 1000)));
             harmony = new Harmony(Guid); harmony.PatchAll(typeof(Plugin).Assembly);
-            var items = AccessTools.TypeByName("ItemStacks.ItemStacksPlugin");
-            var method = items == null ? null : AccessTools.Method(items, "ModifyItemStackSizeAndWeight");
+            var itemStacks = AccessTools.TypeByName("ItemStacks.ItemStacksPlugin");
+            var method = itemStacks == null ? null : AccessTools.Method(itemStacks, "ModifyItemStackSizeAndWeight");
             // Runs only when the other stacking add-on is loaded, so our limits are reapplied each
             // time it rewrites stack sizes.
             if (method != null) harmony.Patch(method, postfix: new HarmonyMethod(typeof(Plugin), nameof(AfterItemStacks)));
